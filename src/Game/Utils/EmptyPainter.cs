@@ -1,0 +1,9 @@
+namespace Game.Utils
+{
+	using UnityEngine;
+
+	public class EmptyPainter: Painter
+	{
+		public override void SetColor( Color color ) { }
+	}
+}

@@ -1,0 +1,11 @@
+namespace Game.Weapons
+{
+
+	/// <summary>
+	/// A plain projectile
+	/// </summary>
+	public class Bullet : Projectile
+	{
+	}
+
+}

@@ -1,0 +1,28 @@
+/*
+ * Turns its spawner on while the player is inside this sphere trigger, and off on exit.
+ */
+using UnityEngine;
+
+[RequireComponent(typeof(SphereCollider))]
+public class SpawnTrigger : MonoBehaviour
+{
+    [SerializeField]
+    private Spawner spawnerParent;
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Matching is by object name, so a renamed player never triggers spawning.
+        if (other.transform.name == MainSpawner.PLAYER_NAME)
+        {
+            spawnerParent.isSpawningActive = true;
+        }
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.transform.name == MainSpawner.PLAYER_NAME)
+        {
+            spawnerParent.isSpawningActive = false;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+/*
+ * Lists the anti-aliasing modes: FXAA variants plus NFAA, SSAA and DLAA.
+ */
+using UnityEngine;
+
+namespace UnityStandardAssets.ImageEffects
+{
+    public enum AAMode
+    {
+        FXAA2,
+        FXAA3Console,
+        FXAA1PresetA,
+        FXAA1PresetB,
+        NFAA,
+        SSAA,
+        DLAA,
+    }
+}
