@@ -4,10 +4,7 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using Game.Logic.AI;
-using Game.Logic.Weapons;
 using Game.Logic.Entities;
-using Game.Extensions;
 using Game.Utils;
 
 public class MainSpawner : MonoBehaviour {

@@ -6,9 +6,6 @@ using Game.Utils;
 using Game.Weapons;
 
 namespace Game.Network {
-	public delegate void ControllerAdded(Controller controller);
-	public delegate void ControllerRemoved(Controller controller);
-
 	/// <summary>
 	/// Controller for player/client-server communication
 	/// </summary>
