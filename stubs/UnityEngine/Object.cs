@@ -67,11 +67,12 @@ namespace UnityEngine
             this.name = name;
             _template = Engine.buildingTemplate;
             if (!_template) Engine.objects.Add(this);
-            AddComponent<Transform>();
+            _transform = AddComponent<Transform>();
         }
         public GameObject() : this("New Game Object") { }
 
-        public Transform transform { get { return (Transform)_components[0]; } }
+        readonly Transform _transform;
+        public Transform transform { get { return _transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy { get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
