@@ -18,7 +18,7 @@ public class MainSpawner : MonoBehaviour {
 	[SerializeField]
 	SpawnTerrain spawnTerrain ;
 
-	public static readonly string PLAYER_NAME = "Player";
+	public static readonly string PLAYER_NAME = Player.InGameName;
 
 	public bool IsOnSpawnTerrain( Vector3 position ) {
 		return spawnTerrain.IsInSpawnArea(position);

@@ -11,7 +11,7 @@ public class SpawnTrigger : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Matching is by object name, so a renamed player never triggers spawning.
+        // Matching is by object name: the one Player gives the ship's object.
         if (other.transform.name == MainSpawner.PLAYER_NAME)
         {
             spawnerParent.isSpawningActive = true;

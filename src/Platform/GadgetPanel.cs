@@ -1,6 +1,6 @@
 /*
  * Fills three GadgetItem slots in order as GadgetTray reports new gadgets, and lets the number
- * keys 1 to 3 use the matching slot. GadgetTray and GameInput singletons must already exist at
+ * keys 1 to 3, and the first three gadget keys of GameInput, use the matching slot. GadgetTray and GameInput singletons must already exist at
  * Start, since their events are subscribed there.
  */
 using UnityEngine;
@@ -49,6 +49,12 @@ namespace Platform {
 		}
 
 		public void OnGadgetClicked(int gadgetId) {
+			if(gadgetId == 0)
+				firstItem.GadgetClicked();
+			else if(gadgetId == 1)
+				secondItem.GadgetClicked();
+			else if(gadgetId == 2)
+				thirdItem.GadgetClicked();
 		}
 
 		public bool hasPlaceForAnotherItem() {
