@@ -88,8 +88,9 @@ public class PlayJobTests : GameTest
     [Fact]
     public void AnEnemyNearTheShipHurtsIt()
     {
-        GameObject monster = WaitAndTouch("MonsterSmall");
-        string heard = Run("wait 0.5");
+        for (int i = 0; i < 20 && All("MonsterSmall").Length == 0; i++) Run("wait 0.5");
+        All("MonsterSmall").First().transform.position = Ship + new Vector3(1.5f, 0, 0);
+        string heard = Run("wait 0.1");
         Assert.True(Player.singleton.currentHealth < 100);
         Assert.Contains("Sound: looseHealth", heard);
         Assert.True(Find<Slider>("Slider").value < 100);

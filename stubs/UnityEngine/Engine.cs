@@ -284,15 +284,17 @@ namespace UnityEngine
             foreach (var c in _coroutines) if (match(c)) c.stopped = true;
         }
 
+        /// <summary>A coroutine resumes in a later frame than the one it yielded in.</summary>
         static bool Ready(Coroutine c)
         {
             if (!c.owner) { c.stopped = true; return false; }
+            if (frame < c.resumeFrame) return false;
             object w = c.waitingFor;
             if (w is WaitForSeconds) return Time.time >= c.resumeTime;
             if (w is WaitForSecondsRealtime) return realtime >= c.resumeTime;
             if (w is WaitWhile) return !((WaitWhile)w).predicate();
             if (w is Coroutine) return ((Coroutine)w).stopped;
-            return frame >= c.resumeFrame;
+            return true;
         }
 
         static void Advance(Coroutine c)

@@ -1,6 +1,7 @@
 // Stand-in for part of the Unity engine: plain physics. Rigidbodies move by their velocity;
-// box and sphere colliders have world-aligned bounds; overlaps raise trigger or collision
-// messages and push the moving rigidbody out; raycasts hit collider bounds.
+// box and sphere colliders have world-aligned bounds; overlaps (of colliders under different
+// roots) raise trigger or collision messages and push the moving rigidbody out; raycasts hit
+// collider bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -120,7 +121,7 @@ namespace UnityEngine
                 {
                     Collider a = all[i], b = all[j];
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ra == null && rb == null || ra == rb) continue;
+                    if (ra == null && rb == null || ra == rb || a.transform.root == b.transform.root) continue;
                     if (!a.bounds.Intersects(b.bounds)) continue;
                     var pair = Tuple.Create(a, b);
                     now.Add(pair);

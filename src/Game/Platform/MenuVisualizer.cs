@@ -210,7 +210,7 @@ namespace Game.Platform {
 			if (GUI.Button (new Rect (20, 50, 32, 32), "[S]")) {
 				// Advances to the next mode, wrapping from the last back to the first, before
 				// asking Manager to change scene.
-				if (++_currscene == gameModes.Count)
+				if (++_currscene >= gameModes.Count)
 					_currscene = 0;
 				Manager.singleton.GMChangeScene (gameModes [_currscene]);
 			}

@@ -29,6 +29,7 @@ namespace Game.Logic.Entities
 
         protected override void OnStart()
         {
+            base.OnStart();
             _body = GetComponent<Rigidbody>();
             _body.AddRelativeForce(new Vector3(0, 0, startSpeed), ForceMode.VelocityChange);
             initialYPosition = transform.position.y;
