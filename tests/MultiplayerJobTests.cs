@@ -143,4 +143,30 @@ public class MultiplayerJobTests : GameTest
             Assert.True(Until(() => second.output.Contains("Disconnected")));
         }
     }
+
+    [Fact]
+    public void ServerRelaysABroadcastToAllButTheSenderAndAMessageToOnePlayerOnly()
+    {
+        HostMultiplayer("3");
+        using (var second = new SecondInstance("click ToMultiplayer", "click Connect"))
+        using (var third = new SecondInstance())
+        {
+            Assert.True(Until(() => Joined(2)));
+            third.Send("click ToMultiplayer", "click Connect");
+            Assert.True(Until(() => Joined(3)));
+            string greenLaser = "| colour RGBA(0.00, 1.00, 0.00, 1.00)";
+            second.Send("mouse 400 590", "tap Mouse0", "wait 0.2", "show");
+            third.Send(Enumerable.Repeat(new[] { "wait 0.1", "show" }, 20).SelectMany(c => c).ToArray());
+            Assert.True(Until(() => third.output.Split('\n').Any(l => l.StartsWith("Laser ") && l.EndsWith(greenLaser))));
+            Assert.True(Until(() => second.output.Contains("--- scene")));
+            Assert.Single(second.output.Split('\n'), l => l.StartsWith("Laser ") && l.EndsWith(greenLaser));
+
+            Controller.addScore.Send(3, 70);
+            third.Send("wait 1", "show");
+            second.Send("wait 1", "show");
+            Assert.True(Until(() => Regex.IsMatch(third.output, "Text \" +70\"")));
+            Assert.True(Until(() => second.output.Split("--- scene").Length > 2));
+            Assert.DoesNotMatch("Text \" +70\"", second.output);
+        }
+    }
 }
