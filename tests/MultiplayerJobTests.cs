@@ -80,13 +80,16 @@ public class MultiplayerJobTests : GameTest
     }
 
     [Fact]
-    public void JoinByTypedAddressAndPortKeepingTheLastGoodPort()
+    public void JoinByTypedAddressAndPortKeepingTheLastGoodPortAndTheHostsPauseReachesIt()
     {
         HostMultiplayer("3");
         using (var second = new SecondInstance("click ToMultiplayer", "type Address 127.0.0.1", "type Port 77x7", "click Connect", "wait 2", "show"))
         {
             Assert.True(Until(() => Joined(2)));
             Assert.True(Until(() => second.output.Contains("ThrusterLight (0.0, 0.5, 0.0) | Light 3 RGBA(0.00, 1.00, 0.00, 1.00)")));
+            Run("tap P");
+            second.Send("wait 0.5", "show");
+            Assert.True(Until(() => second.output.Contains("(paused)")));
         }
     }
 
