@@ -206,7 +206,7 @@ namespace UnityEngine
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
@@ -233,9 +233,7 @@ namespace UnityEngine
             localScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
         }
         public Transform root { get { return _parent == null ? this : _parent.root; } }
-        public int childCount { get { return _children.Count; } }
         public Transform GetChild(int index) { return _children[index]; }
-        public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
 
         public Vector3 position
         {
