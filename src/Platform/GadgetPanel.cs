@@ -1,7 +1,7 @@
 /*
  * Fills three GadgetItem slots in order as GadgetTray reports new gadgets, and lets the number
- * keys 1 to 3, and the first three gadget keys of GameInput, use the matching slot. GadgetTray and GameInput singletons must already exist at
- * Start, since their events are subscribed there.
+ * keys 1 to 3, and the first three gadget keys of GameInput, use the matching slot. GadgetTray
+ * and GameInput singletons must already exist at Start, since their events are subscribed there.
  */
 using UnityEngine;
 using Game.Gadgets;

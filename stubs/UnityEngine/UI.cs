@@ -137,7 +137,7 @@ namespace UnityEngine
             if (pendingType != null) Debug.LogError("no field named '" + pendingType[0] + "'");
             pendingClick = null;
             pendingType = null;
-            if (_drawn.Count > 0 || lastFrame.Count > 0) lastFrame = _drawn;
+            lastFrame = _drawn;
         }
 
         static void Draw(string control)
