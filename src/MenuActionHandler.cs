@@ -117,13 +117,14 @@ public class MenuActionHandler : MonoBehaviour
 
 	public void broadcastToggleValueChanged()
 	{
-		Discovery.singleton.MenuSetSend(broadcastToggle.isOn);
-		
+		if (Discovery.singleton != null)
+			Discovery.singleton.MenuSetSend(broadcastToggle.isOn);
 	}
 
 	public void listenForBroadcastToggleValueChanged()
 	{
-		Discovery.singleton.MenuSetReceive(listenForBroadcastToggle.isOn);
+		if (Discovery.singleton != null)
+			Discovery.singleton.MenuSetReceive(listenForBroadcastToggle.isOn);
 	}
 
 	public void connectToGame()

@@ -10,7 +10,9 @@ public class EntityTests : GameTest
     {
         // A fresh scene object from a prefab: the stand-in's new GameObject fails outside a scene build.
         var entity = ((GameObject)Object.Instantiate(Resources.Load("Entities/Cube"))).AddComponent<Entity>();
-        entity.Set(new EntitySetter { health = 50 });
+        var setter = new EntitySetter();
+        setter.SetHealth(50);
+        entity.Set(setter);
         int damaged = 0, healed = 0, died = 0;
         entity.onEntityGetDamageEvent += () => damaged++;
         entity.onEntityGetHealthEvent += () => healed++;

@@ -100,7 +100,7 @@ public class MultiplayerJobTests : GameTest
         using (var second = new SecondInstance("click ToMultiplayer", "toggle ListenForBroadcast", "wait 2.5", "show", "click JoinFound"))
         {
             Assert.True(Until(() => Joined(2)));
-            Assert.Contains("Text \"Level1 @ 127.0.0.1:7777\t1 / 2\"", second.output);
+            Assert.True(Until(() => second.output.Contains("Text \"Level1 @ 127.0.0.1:7777\t1 / 2\"")));
         }
     }
 
@@ -161,7 +161,7 @@ public class MultiplayerJobTests : GameTest
             second.Send("mouse 400 590", "tap Mouse0", "wait 0.2", "show");
             third.Send(Enumerable.Repeat(new[] { "wait 0.1", "show" }, 20).SelectMany(c => c).ToArray());
             Assert.True(Until(() => third.output.Split('\n').Any(l => l.StartsWith("Laser ") && l.EndsWith(greenLaser))));
-            Assert.True(Until(() => second.output.Contains("--- scene")));
+            Assert.True(Until(() => second.output.Contains("GUI Button \"[X]\"")));
             Assert.Single(second.output.Split('\n'), l => l.StartsWith("Laser ") && l.EndsWith(greenLaser));
 
             Controller.addScore.Send(3, 70);

@@ -114,7 +114,7 @@ public class PlayJobTests : GameTest
     {
         Score.singleton.Add(1234);
         Run("wait 0.2");
-        Assert.Contains("*", Find<Text>("Text").text);
+        Assert.Contains("*", Find<Text>("ScoreVisualizer").text);
         Run("wait 3");
         Assert.Equal("1234".PadLeft(20), GameObject.Find("ScoreVisualizer").GetComponentInChildren<Text>().text);
     }
@@ -143,7 +143,7 @@ public class PlayJobTests : GameTest
         monster.transform.position = Ship + new Vector3(2, 0, 0);
         Run("wait 0.1");
         Assert.True(Vector3.Distance(monster.transform.position, Ship) > 5);
-        Assert.Contains("Sound: stopShield", Run("wait 6"));
+        Assert.Single(Run("wait 6").Split('\n'), l => l == "Sound: stopShield");
         Assert.True(shield == null);
     }
 

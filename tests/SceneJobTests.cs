@@ -92,6 +92,9 @@ public class SceneJobTests : GameTest
         Assert.True(GameObject.Find("NetworkManager") == network);
         Assert.NotNull(GameObject.Find("AudioController"));
         Assert.True(Discovery.singleton.running && Discovery.singleton.isServer);
+        GameMode.singleton.levelDescription = "Hold the line";
+        Discovery.singleton.Restart();
+        Assert.EndsWith("\nHold the line", Discovery.singleton.broadcastData);
         Run("tap Escape", "wait 0.5");
         Assert.True(GameObject.Find("NetworkManager") == network);
         Assert.Null(GameObject.Find("AudioController"));

@@ -49,6 +49,23 @@ public class SpawnerTests : GameTest
     }
 
     [Fact]
+    public void ASpawnWithNoPlaceOnTheTerrainIsTriedAgainLater()
+    {
+        Run("click Singleplayer", "wait 0.5");
+        LogicSpawner spawner = Place(1);
+        spawner.transform.position = new Vector3(200, 1, 200);
+        spawner.Launch();
+        Run("wait 1");
+        Assert.Equal(1, spawner.spawnCount);
+        Assert.False(spawner.paused);
+
+        spawner.transform.position = new Vector3(20, 1, 20);
+        Run("wait 1");
+        Assert.Single(Spawned(spawner));
+        Assert.True(spawner.paused);
+    }
+
+    [Fact]
     public void APausedSpawnerStopsUntilItIsLaunchedAgain()
     {
         Run("click Singleplayer", "wait 0.5");

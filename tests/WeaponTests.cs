@@ -36,6 +36,19 @@ public class WeaponTests : GameTest
     }
 
     [Fact]
+    public void WeaponKeysOneAndTwoSelectThePistolAndTheShotgun()
+    {
+        PickUpShotgun(3);
+        Run("tap Alpha1", "wait 0.1");
+        Assert.Equal(Weapon.Type.Pistol, WeaponTray.singleton.getActiveWeapon.type);
+        Assert.NotNull(GameObject.Find("PistolIcon"));
+
+        Run("tap Alpha2", "wait 0.1");
+        Assert.Equal(Weapon.Type.Shotgun, WeaponTray.singleton.getActiveWeapon.type);
+        Assert.Equal("3", Find<Text>("ammo").text);
+    }
+
+    [Fact]
     public void AnEmptiedShotgunFallsBackToThePistol()
     {
         PickUpShotgun(2);

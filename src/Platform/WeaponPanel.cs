@@ -36,7 +36,7 @@ namespace Platform
             }
             if (activeWeapon.numberOfProjectiles <= 0)
             {
-                activeWeapon = pistol;
+                activeWeapon = WeaponTray.singleton.getActiveWeapon;
             }
             if (activeWeapon.type == Game.Weapons.Weapon.Type.Shotgun)
             {
@@ -73,14 +73,16 @@ namespace Platform
         }
 
         public void OnWeaponClicked(int weaponId) {
-            if (activeWeapon.type == Game.Weapons.Weapon.Type.Pistol)
+            if (weaponId == 0 && pistol != null)
             {
                 activeWeapon = pistol;
             }
-            else if (activeWeapon.type == Game.Weapons.Weapon.Type.Shotgun)
+            else if (weaponId == 1 && shotgun != null && shotgun.hasProjectiles)
             {
                 activeWeapon = shotgun;
             }
+            else return;
+            WeaponTray.singleton.SetActiveWeapon(activeWeapon);
         }
     }
 }

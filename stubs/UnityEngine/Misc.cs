@@ -203,5 +203,4 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine
 {
     public static class PlayerPrefs { }
-    public class GUIText : Behaviour { }
 }

@@ -41,6 +41,7 @@ namespace Game.Entities
                 StartCoroutine(DoScale(END_SCALE, START_SCALE, animationTime));
                 Destroy(gameObject, animationTime);
                 Utils.AudioController.ShieldDown();
+                enabled = false;
             }
         }
         

@@ -133,6 +133,7 @@ namespace Game.Logic
 
             foreach (Entity e in _pausedEntities)
                 e.paused = false;
+            _pausedEntities.Clear();
         }
     }
 }

@@ -181,7 +181,7 @@ namespace Game.Logic {
 				break;
 			case Network.GameInterrupt.UnPause:
 				Network.Controller.ServerBroadcastInterrupt(Network.GameInterrupt.UnPause);
-				if(controller != null)
+				if(_paused && controller != null)
 					Network.Controller.gameInterrupt.Send(controller.index, Network.GameInterrupt.UnableToSet);
 				break;
 			case Network.GameInterrupt.Died:
@@ -346,7 +346,7 @@ namespace Game.Logic {
 				Debug.LogError("Player instance not found in current scene, can't continue without it.");
 			else
 				Entities.Player.instance.transform.position = spawnPoint;
-			nextSpawnPointIndex = 0;
+			nextSpawnPointIndex++;
 		}
 
 	}

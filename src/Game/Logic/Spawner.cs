@@ -159,6 +159,10 @@ namespace Game.Logic
             Vector3 spawnPos;
             if (!TryFindSpawnPoint(out spawnPos))
             {
+                // no entity came of it: the spawn is tried again next time
+                spawnCount++;
+                if (_state == State.Finished)
+                    _state = State.Spawning;
                 return;
             }
             GameObject go = Instantiate(entityPrefab);

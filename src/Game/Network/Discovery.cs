@@ -179,6 +179,7 @@ namespace Game.Network {
 			if (!base.StartAsClient())
 				return false;
 
+			StopAllCoroutines();
 			StartCoroutine(ClearBroadcasts());
 			return true;
 		}
@@ -254,7 +255,7 @@ namespace Game.Network {
 				return;
 			if (isServer) {
 				StopBroadcast();
-				StartAsServer();
+				StartAsServer(GameMode.singleton != null ? GameMode.singleton.levelDescription : string.Empty);
 			} if (isClient) {
 				StopBroadcast();
 				StartAsClient();

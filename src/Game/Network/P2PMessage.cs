@@ -2,6 +2,8 @@ namespace Game.Network
 {
 	using System.IO;
 	using System.Collections.Generic;
+	using System.Reflection;
+	using System.Runtime.Serialization;
 	using System.Runtime.Serialization.Formatters.Binary;
 	using UnityEngine;
 	using UnityEngine.Networking;
@@ -165,7 +167,7 @@ namespace Game.Network
 				byte[] b	= reader.ReadBytesAndSize();
 
 				using( var mem = new MemoryStream( b ) )
-					data	= (DataType) new BinaryFormatter().Deserialize( mem );
+					data	= (DataType) new BinaryFormatter() { Binder = new DataBinder() }.Deserialize( mem );
 			}
 
 			public override void Serialize( NetworkWriter writer )
@@ -180,6 +182,22 @@ namespace Game.Network
 
 				writer.Write( (byte) player );
 				writer.WriteBytesFull( d );
+			}
+		}
+
+		// Lets the network bytes make only DataType and the types of its fields
+		class DataBinder : SerializationBinder
+		{
+			public override System.Type BindToType( string assemblyName, string typeName )
+			{
+				if( typeName == typeof( DataType ).FullName )
+					return typeof( DataType );
+
+				foreach( var f in typeof( DataType ).GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic ) )
+					if( typeName == f.FieldType.FullName )
+						return f.FieldType;
+
+				throw new SerializationException( "Type " + typeName + " is not expected in a P2PMessage." );
 			}
 		}
 	}

@@ -114,14 +114,14 @@ namespace Game.Platform {
             bool newBroadcast = GUI.Toggle (new Rect (hor, vert, 70, offset), _broadcast, "Broadcast");
             // Stores what Discovery reports back, not simply the clicked value.
             if (_broadcast != newBroadcast)
-                _broadcast = Discovery.singleton.MenuSetSend(newBroadcast);
+                _broadcast = Discovery.singleton != null && Discovery.singleton.MenuSetSend(newBroadcast);
             
             hor += 80;
 
 			// Receive from user defined port (LAN)
             newBroadcast = GUI.Toggle (new Rect (hor, vert, 140, offset), _receive, "Listen for broadcast");
             if (_receive != newBroadcast)
-                _receive = Discovery.singleton.MenuSetReceive(newBroadcast);
+                _receive = Discovery.singleton != null && Discovery.singleton.MenuSetReceive(newBroadcast);
             
             hor += 150;
 

@@ -8,7 +8,7 @@ using System.Collections;
 using Game.Gadgets;
 
 namespace Game.Platform {
-    [RequireComponent(typeof(GUIText))]
+    [RequireComponent(typeof(Text))]
     public class ScoreVisualizer : MonoBehaviour {
 
         Text			_textField ;

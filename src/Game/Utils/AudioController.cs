@@ -223,7 +223,8 @@ namespace Game.Utils
 				_localSrc.PlayOneShot( _multiShot[ _multiShotIndex ] );
 				_multiShotIndex = ( _multiShotIndex + 1 ) % _multiShot.Count;
 				count -= 3; // clip length divided by number of shots available from each clip
-				yield return new WaitForSeconds( _checkPeriod / ( count * 3 ) );
+				if( count > 0 )
+					yield return new WaitForSeconds( _checkPeriod / ( count * 3 ) );
 			}
 
 			for( int i = 0; i < count; ++i )
@@ -323,7 +324,7 @@ namespace Game.Utils
 
 			list = _yi;
 
-			var count = list.Count - 1;
+			var count = list.Count;
 
 			for( int i = 0; i < list.Count; ++i ) {
 

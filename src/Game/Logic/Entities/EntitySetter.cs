@@ -235,7 +235,7 @@ public class EntitySetter {
 
     #region protected methods
     protected static void SetGeneric<T>(ref T min, ref T max, T smin, T smax) {
-        if (!EqualityComparer<T>.Default.Equals(smax, smax))
+        if (smax is float f && float.IsNaN(f))
             smax = smin;
         if (Comparer<T>.Default.Compare(smin, smax) > 0) {
             min = smax;
