@@ -62,9 +62,9 @@ namespace Game.Network
 			{
 				_cb( index, data );
 			}
-			catch
+			catch( System.Exception e )
 			{
-				Debug.LogError( "Exception occured during P2PMessage.Trigger() evaluation." );
+				Debug.LogError( "Exception occured during P2PMessage.Trigger() evaluation: " + e );
 			}
 		}
 
