@@ -29,28 +29,28 @@ namespace Game.Logic
             return Player.instance.AddComponent<Spawner>();
         }
 
-void CreateVermitSpawner(int count, float period, float health, float value) {
-            var vermitSpawner = AddSpawner();
-            if (vermitSpawner == null) {
+void CreateVerminSpawner(int count, float period, float health, float value) {
+            var verminSpawner = AddSpawner();
+            if (verminSpawner == null) {
                 return;
             }
-            vermitSpawner.entityAI = typeof(EnemyEntity);
-            vermitSpawner.entityPrefab = (GameObject) Resources.Load("Entities/Enemies/AngryBrick");
+            verminSpawner.entityAI = typeof(EnemyEntity);
+            verminSpawner.entityPrefab = (GameObject) Resources.Load("Entities/Enemies/AngryBrick");
             period /= 4;
-            vermitSpawner.spawnPeriod = 3 * period / dificulty + period;
-            vermitSpawner.spawnDelta = vermitSpawner.spawnPeriod / 4;
-            vermitSpawner.spawnDiameter = defaultSpawnDiameter;
-            vermitSpawner.spawnCount = count;
-            vermitSpawner.spawnForeign = spawnForeign;
+            verminSpawner.spawnPeriod = 3 * period / dificulty + period;
+            verminSpawner.spawnDelta = verminSpawner.spawnPeriod / 4;
+            verminSpawner.spawnDiameter = defaultSpawnDiameter;
+            verminSpawner.spawnCount = count;
+            verminSpawner.spawnForeign = spawnForeign;
             EntitySetter entitySetter = new EntitySetter{
                 health = health * dificulty,
                 maxSpeed = Player.singleton.maxSpeed * dificulty / 4,
                 value = (uint) (value / count),
                 acceleration = 0.3f,
             };
-            vermitSpawner.entityInfo = entitySetter;
+            verminSpawner.entityInfo = entitySetter;
             
-            vermitSpawner.Launch();
+            verminSpawner.Launch();
         }
 
         void CreateBallSpawner(int count, float period, float health, float value) {
@@ -137,7 +137,7 @@ void CreateVermitSpawner(int count, float period, float health, float value) {
             shotgunSpawner.Launch();
         }
         public override void OnLaunch() {
-            CreateVermitSpawner(-1, 1.5f, 0.1f, -1);
+            CreateVerminSpawner(-1, 1.5f, 0.1f, -1);
             CreateHealthKitSpawner(-1, 4);
             CreateShieldSpawner(-1, 5);
             CreateShotgunSpawner(-1, 5);
@@ -146,7 +146,7 @@ void CreateVermitSpawner(int count, float period, float health, float value) {
             uint initial = 10;
             uint goal = (uint)nextScoreRaise;      
 
-            CreateVermitSpawner((int)initial, 3, 20, (float)goal);
+            CreateVerminSpawner((int)initial, 3, 20, (float)goal);
             Debug.Log("Survival mode Launched");
         }
 
@@ -157,7 +157,7 @@ void CreateVermitSpawner(int count, float period, float health, float value) {
             float span = nextScoreRaise - _lastScoreRaise;
             if (Random.value > 0.3) {
                 float initial = 15 + (uint)dificulty;  
-                CreateVermitSpawner((int) initial, 8, 20, span / dificulty);
+                CreateVerminSpawner((int) initial, 8, 20, span / dificulty);
             }
             else{
                 uint initial = 2;

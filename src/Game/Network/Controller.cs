@@ -195,12 +195,12 @@ namespace Game.Network {
 
 		public override void OnStartLocalPlayer() {
 			AwakeSingleton();
-			var player = Logic.Entities.Player.instance.GetComponent<Painter>();
-			if (player == null) {
+			var painter = Logic.Entities.Player.instance.GetComponent<Painter>();
+			if (painter == null) {
 				Debug.LogWarning("Player entity does not have a Painter component, using default color");
 				return;
 			}
-			player.SetColor(AssignColor(index));
+			painter.SetColor(AssignColor(index));
 		}
 
 		private void OnDestroy() {

@@ -104,7 +104,7 @@ namespace Game.Network
 		{
 			// Deserialize MessageData object
 			int connID		= msg.conn.connectionId;
-			int i			= msg.channelId;
+			int channel		= msg.channelId;
 			var m			= msg.ReadMessage<MessageData>();
 
 			// recipient = 0 means broadcast
@@ -119,12 +119,12 @@ namespace Game.Network
 					if( conn == null || connID == conn.connectionId )
 						continue;
 
-					SendServer2Client( m, connID, conn, i );
+					SendServer2Client( m, connID, conn, channel );
 				}
 			}
 			else
 			{
-				SendServer2Client( m, connID, NetworkServer.connections[ recipient ] , i );
+				SendServer2Client( m, connID, NetworkServer.connections[ recipient ] , channel );
 			}
 		}
 

@@ -119,9 +119,9 @@ namespace Game.Platform {
             hor += 80;
 
 			// Receive from user defined port (LAN)
-            newBroadcast = GUI.Toggle (new Rect (hor, vert, 140, offset), _receive, "Listen for broadcast");
-            if (_receive != newBroadcast)
-                _receive = Discovery.singleton != null && Discovery.singleton.MenuSetReceive(newBroadcast);
+            bool newReceive = GUI.Toggle (new Rect (hor, vert, 140, offset), _receive, "Listen for broadcast");
+            if (_receive != newReceive)
+                _receive = Discovery.singleton != null && Discovery.singleton.MenuSetReceive(newReceive);
             
             hor += 150;
 

@@ -112,10 +112,10 @@ namespace Game.Platform {
         }
         
         protected override Vector3 GetLooksAt() {
-            UnityEngine.Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
-            float d = 0f;
-            if (Player.aimPlane.Raycast(r, out d)) {
-                return r.GetPoint(d);
+            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+            float distance = 0f;
+            if (Player.aimPlane.Raycast(ray, out distance)) {
+                return ray.GetPoint(distance);
             }
             return GetOldLooksAt();
         }

@@ -308,21 +308,21 @@ namespace Game.Utils
 
 			if( list.Count < 2 ) return;
 
-			List<AudioClip> _yi = new List<AudioClip>();
+			List<AudioClip> copies = new List<AudioClip>();
 
 			foreach( var clip in list ) {
 
 				if( clip == null ) continue;
 
-				_yi.Add( clip );
-				_yi.Add( clip );
-				_yi.Add( clip );
-				_yi.Add( clip );
+				copies.Add( clip );
+				copies.Add( clip );
+				copies.Add( clip );
+				copies.Add( clip );
 			}
 
-			if( _yi.Count < 2 ) return;
+			if( copies.Count < 2 ) return;
 
-			list = _yi;
+			list = copies;
 
 			var count = list.Count;
 

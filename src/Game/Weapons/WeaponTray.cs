@@ -126,19 +126,19 @@ namespace Game.Weapons
 		/// <param name="weapon"></param>
 		public void SetActiveWeapon(Weapon weapon)
 		{
-			Weapon lastIndex;
-			Weapon firstIndex;
+			Weapon chosenWeapon;
+			Weapon frontWeapon;
 			// Find the new
-			var firstId = 0;
+			var frontIndex = 0;
 			// A type not in the tray gives -1 here, and the indexer then throws.
-			var lastId = _weapons.FindIndex(w => w.GetType() == weapon.GetType());
-			lastIndex = _weapons[lastId];
-			firstIndex = _weapons[firstId];
+			var chosenIndex = _weapons.FindIndex(w => w.GetType() == weapon.GetType());
+			chosenWeapon = _weapons[chosenIndex];
+			frontWeapon = _weapons[frontIndex];
 			// Swaps the chosen weapon with the front one: [Shotgun, Pistol] becomes [Pistol,
 			// Shotgun]. The next pickup or emptied weapon re-sorts by priority and undoes the
 			// choice.
-			_weapons[firstId] = lastIndex;
-			_weapons[lastId] = firstIndex;
+			_weapons[frontIndex] = chosenWeapon;
+			_weapons[chosenIndex] = frontWeapon;
 		}
 
 		/// <summary>

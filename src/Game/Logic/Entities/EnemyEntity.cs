@@ -63,11 +63,11 @@ namespace Game.Logic.Entities
             HandleAttack();
         }
 
-        protected override void OnProjectileCollision(Game.Weapons.Projectile c)
+        protected override void OnProjectileCollision(Game.Weapons.Projectile projectile)
         {
-            if (c.index != index) return;
-            Damage(c.damage);
-            c.DeleteNetwork();
+            if (projectile.index != index) return;
+            Damage(projectile.damage);
+            projectile.DeleteNetwork();
             Game.Utils.AudioController.LaserHit(transform.position);
         }
         

@@ -52,9 +52,9 @@ namespace Game.Logic.Entities
 				RaycastHit hit;
 				if (Physics.Raycast (transform.position, Vector3.down, out hit))
 					{
-						Vector3 a = hit.point;
-						a.y += hoverHeight;
-						transform.position = a;
+						Vector3 hoverPosition = hit.point;
+						hoverPosition.y += hoverHeight;
+						transform.position = hoverPosition;
 					}
 
 				//Subscribe on event
@@ -65,10 +65,10 @@ namespace Game.Logic.Entities
 
 		public void OnTriggerEnter (Collider col)
 			{
-				Game.Weapons.Projectile c = col.gameObject.GetComponent<Projectile> ();
+				Projectile projectile = col.gameObject.GetComponent<Projectile> ();
 
-				if (c != null) {
-						OnProjectileCollision (c);
+				if (projectile != null) {
+						OnProjectileCollision (projectile);
 					return;
 					}
 
@@ -193,7 +193,7 @@ namespace Game.Logic.Entities
 					onEntityGetHealthEvent ();
 			}
 
-		protected virtual void OnProjectileCollision (Projectile c)
+		protected virtual void OnProjectileCollision (Projectile projectile)
 			{
 			}
 

@@ -261,14 +261,14 @@ public class EntitySetter {
             return UnityEngine.Random.Range(min, max);
     }
 
-    protected static void Bump(float ration, ref uint min, ref uint max) {
-        min = (uint)((float)min * (1f + ration));
-        max = (uint)((float)max * (1f + ration));
+    protected static void Bump(float ratio, ref uint min, ref uint max) {
+        min = (uint)((float)min * (1f + ratio));
+        max = (uint)((float)max * (1f + ratio));
     }
 
-    protected static void Bump(float ration, ref float min, ref float max) {
-        min = min * (1f + ration);
-        max = max * (1f + ration);
+    protected static void Bump(float ratio, ref float min, ref float max) {
+        min = min * (1f + ratio);
+        max = max * (1f + ratio);
     }
     #endregion
 }

@@ -132,8 +132,8 @@ namespace Game.Logic.Entities {
             float mag = tilt.magnitude;
             if(mag > 1f)
                 tilt = tilt.normalized;
-            Vector3 _eullerAngles = new Vector3(tilt.y * 20, 0f, tilt.x * -20);
-            _thruster.rotation = Quaternion.Euler(_eullerAngles);
+            Vector3 eulerAngles = new Vector3(tilt.y * 20, 0f, tilt.x * -20);
+            _thruster.rotation = Quaternion.Euler(eulerAngles);
             _thrusterEngine.intensity = Mathf.LerpUnclamped(3f, 8f, mag);
 			}
 
