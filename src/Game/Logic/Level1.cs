@@ -151,9 +151,7 @@ namespace Game.Logic {
 
 			maxSpawners += _activeSpawners.Count;
 
-			uint b = 10;
-			uint a = (uint)nextScoreRaise;
-			CreateBigSpawner((int)b, 6, 100, a);
+			CreateBigSpawner(10, 6, 100, (uint)nextScoreRaise);
 
 			Debug.Log("Survival mode Launched");
 		}
@@ -165,11 +163,11 @@ namespace Game.Logic {
 			float scoreDiff = nextScoreRaise - _lastScoreRaise;
 
 			if(Random.value > 0.3) {
-				float monsterCount = 15 + (uint)dificulty;
-				CreateSmallSpawner((int)monsterCount, 8, 20, scoreDiff / dificulty);
+				int monsterCount = 15 + (int)dificulty;
+				CreateSmallSpawner(monsterCount, 8, 20, scoreDiff / dificulty);
 			} else {
-				uint monsterCount = 2;
-				CreateBigSpawner((int)monsterCount, 16, 120, scoreDiff / dificulty);
+				int monsterCount = 2;
+				CreateBigSpawner(monsterCount, 16, 120, scoreDiff / dificulty);
 			}
 			
 			if(Random.value > 0.8) {

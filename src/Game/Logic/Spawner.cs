@@ -186,7 +186,7 @@ namespace Game.Logic
             }
             painter.SetColor(Controller.AssignColor(entity.index));
             if (entityInfo != null) {
-                entity.Set((EntitySetter)entityInfo);
+                entity.Set(entityInfo);
             }
             OnSpawn(entity);
             if (entityTTL != 0) {
@@ -258,7 +258,6 @@ namespace Game.Logic
         }
 
         protected virtual bool TryFindSpawnPoint(out Vector3 position) {
-            Vector3 pos = gameObject.transform.position;
             const int MAX_SPAWN_TRIES = 5;
             for (int i = 0; i < MAX_SPAWN_TRIES; i++) {
                 

@@ -143,10 +143,7 @@ void CreateVerminSpawner(int count, float period, float health, float value) {
             CreateShotgunSpawner(-1, 5);
             maxSpawners += _activeSpawners.Count;
 
-            uint initial = 10;
-            uint goal = (uint)nextScoreRaise;      
-
-            CreateVerminSpawner((int)initial, 3, 20, (float)goal);
+            CreateVerminSpawner(10, 3, 20, (uint)nextScoreRaise);
             Debug.Log("Survival mode Launched");
         }
 
@@ -156,12 +153,12 @@ void CreateVerminSpawner(int count, float period, float health, float value) {
             }
             float span = nextScoreRaise - _lastScoreRaise;
             if (Random.value > 0.3) {
-                float initial = 15 + (uint)dificulty;  
-                CreateVerminSpawner((int) initial, 8, 20, span / dificulty);
+                int monsterCount = 15 + (int)dificulty;
+                CreateVerminSpawner(monsterCount, 8, 20, span / dificulty);
             }
             else{
-                uint initial = 2;
-                CreateBallSpawner((int)initial, 16, 120, span / dificulty);
+                int monsterCount = 2;
+                CreateBallSpawner(monsterCount, 16, 120, span / dificulty);
             }
             if (Random.value > 0.8) {
                 OnSpawnerFinished(s);

@@ -25,7 +25,6 @@ namespace Game.Network {
 			_players = int.Parse(lines[3]);
 			_maxPlayers = int.Parse(lines[4]);
 			_message = lines[5];
-			_changed = true;
 
 			_lastMSG = null;
 			_ts = Time.time;
@@ -81,12 +80,11 @@ namespace Game.Network {
 			string ret = _ip + '\n'
 				+ _port + '\n'
 				+ _scene + '\n';
-			string rethax = ret;
-			ret = rethax + _players + '\n'
+			ret = ret + _players + '\n'
 				+ _maxPlayers + '\n';
 			ret += _message;
-			_lastMSG = rethax = ret;
-			return rethax;
+			_lastMSG = ret;
+			return ret;
 		}
 		#endregion
 	}

@@ -118,7 +118,7 @@ namespace Game.Network {
 				return;
 			}
 
-			GameObject player = (GameObject)Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+			GameObject player = Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
 
 			Controller controller = player.GetComponent<Controller>();
 			controller.index = newIndex;

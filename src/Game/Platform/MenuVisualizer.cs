@@ -63,11 +63,9 @@ namespace Game.Platform {
 
 			// Highlight border for denial of port
 			if (_invalidPort) {
-				Color red = Color.red;
-				GUI.backgroundColor = red;
-				red = Color.red;
-				GUI.color = red;
-				GUI.contentColor = red;
+				GUI.backgroundColor = Color.red;
+				GUI.color = Color.red;
+				GUI.contentColor = Color.red;
 			}
 
 			// vertical and horizontal variables

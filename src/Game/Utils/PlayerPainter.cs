@@ -8,9 +8,7 @@ namespace Game.Utils
 
         public override void SetColor(Color color)
         {
-            GameObject go = gameObject;
-            Transform l = go.transform.GetChild(0).GetChild(0);
-            Light light = l.GetComponent<Light>();
+            Light light = transform.GetChild(0).GetChild(0).GetComponent<Light>();
             light.color = color;
         }
     }

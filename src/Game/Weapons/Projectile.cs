@@ -138,7 +138,7 @@ namespace Game.Weapons
 			}
 			// Searches this object and its parents, so the Painter may sit on the projectile's
 			// root.
-			var painter = base.GetComponentInParent<Painter>();
+			var painter = GetComponentInParent<Painter>();
 			if (painter == null)
 			{
 				Debug.LogError("Projectile entity does not have a painter");
@@ -155,7 +155,7 @@ namespace Game.Weapons
 		{
 			// Broadcasts before Destroy, while the id can still be read.
 			Controller.distHitter.Broadcast(this.projectileID);
-			Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 
 		public void OnDestroy()

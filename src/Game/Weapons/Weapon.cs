@@ -177,12 +177,8 @@ namespace Game.Weapons
 		{
 			// Every projectile starts at the shared turret position; the weapon does not supply a
 			// position of its own.
-			Transform t0 = Player.turret;
-			Vector3 position = t0.position;
-			Quaternion rotation = direction;
 			// The "as" cast gives null if the loaded asset is not a GameObject.
-			GameObject b = Object.Instantiate(prefab, position, rotation) as GameObject;
-			return b;
+			return Object.Instantiate(prefab, Player.turret.position, direction) as GameObject;
 		}
 
 		/// <summary>

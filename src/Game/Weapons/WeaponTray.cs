@@ -162,7 +162,7 @@ namespace Game.Weapons
 			// Add to array
 			_weapons.Add(weapon);
 			// Add listener
-			weapon.outOfProjectilesEvent += new OutOfProjectilesEvent(this.outOfProjectiles);
+			weapon.outOfProjectilesEvent += outOfProjectiles;
 			// Fires only for weapon types new to the tray, not when ammunition is merged.
 			if (onWeaponAddedEvent != null)
 				onWeaponAddedEvent(weapon);

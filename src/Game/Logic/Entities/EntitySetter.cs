@@ -262,8 +262,8 @@ public class EntitySetter {
     }
 
     protected static void Bump(float ratio, ref uint min, ref uint max) {
-        min = (uint)((float)min * (1f + ratio));
-        max = (uint)((float)max * (1f + ratio));
+        min = (uint)(min * (1f + ratio));
+        max = (uint)(max * (1f + ratio));
     }
 
     protected static void Bump(float ratio, ref float min, ref float max) {

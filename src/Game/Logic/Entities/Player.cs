@@ -170,14 +170,11 @@ namespace Game.Logic.Entities {
                 return;
                 }
 
-            GameObject sh = Resources.Load(Game.Entities.ShieldPowerup.PREFAB_NAME) as GameObject;
+            GameObject shieldPrefab = Resources.Load(Game.Entities.ShieldPowerup.PREFAB_NAME) as GameObject;
 
-            Vector3 pos1;
-            pos1 = new Vector3(transform.position.x, transform.position.y, transform.position.z);
-            Quaternion rot = Quaternion.identity;
-            GameObject g = (GameObject) Instantiate(sh, pos1, rot);
-            g.transform.parent = gameObject.transform;
-            g.GetComponent<Game.Entities.ShieldPowerup>().activeTime = duration;
+            GameObject shieldObject = Instantiate(shieldPrefab, transform.position, Quaternion.identity);
+            shieldObject.transform.parent = gameObject.transform;
+            shieldObject.GetComponent<Game.Entities.ShieldPowerup>().activeTime = duration;
             }
 
         public float noSpawnRadius { get { return noSpawnRadiusCollider.bounds.extents.x; } }
