@@ -17,7 +17,7 @@ namespace Game.Logic {
 		}
 		
 		void OnTriggerEnter(Collider thatcoll) {
-			if(thatcoll.name != "PlayerEntity" || _triggered)
+			if(thatcoll.name != Player.InGameName || _triggered)
 				return;
 			
 			_triggered = true;
@@ -26,7 +26,7 @@ namespace Game.Logic {
 		}
 
 		void OnTriggerExit(Collider thatcoll) {
-			if(thatcoll.name != "PlayerEntity" || !pauseOnPlayerExit)
+			if(thatcoll.name != Player.InGameName || !pauseOnPlayerExit)
 				return;
 			
 			_triggered = false;

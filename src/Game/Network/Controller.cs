@@ -75,7 +75,7 @@ namespace Game.Network {
 		IEnumerator DelayedStart() {
 			yield return new WaitWhile(() => singleton == null);
 
-			GameObject go = GameObject.Find("GameDirector");
+			GameObject go = GameObject.Find(Logic.GameMode.InGameName);
 			if (go != null)
 				gameDirector = go.GetComponent<Logic.GameMode>();
 			if (go == null || gameDirector == null || Logic.Entities.Player.instance == null) {

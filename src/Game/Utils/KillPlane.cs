@@ -12,7 +12,7 @@ namespace Game.Utils
 
 		void OnTriggerEnter( Collider coll )
 		{
-			if( coll.name != "PlayerEntity" || _triggered )
+			if( coll.name != Player.InGameName || _triggered )
 				return;
 
 			_triggered = true;

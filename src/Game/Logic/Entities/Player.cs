@@ -105,7 +105,7 @@ namespace Game.Logic.Entities {
             // gravity so player wouldn't fall over near-the-ground objects
             Vector3 pos = transform.position;
             RaycastHit floorHit;
-            if (Physics.Raycast(pos, Vector3.down, out floorHit, Mathf.Infinity, ~(1 << 2), QueryTriggerInteraction.Ignore)) {
+            if (Physics.Raycast(pos, Vector3.down, out floorHit, Mathf.Infinity, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)) {
             } else {
                 pos.y -= Time.deltaTime * 5;
             }
