@@ -101,17 +101,17 @@ namespace Platform {
 			/// independent of Time.timeScale.
 			/// </summary>
 			IEnumerator Blink() {
-                float ai = (maxAlpha / raiseTime) * StepTime;
+                float alphaStep = (maxAlpha / raiseTime) * StepTime;
 				while(_alpha < this.maxAlpha) {
-                    SetAlpha(_alpha + ai);
+                    SetAlpha(_alpha + alphaStep);
 					yield return new WaitForSecondsRealtime(StepTime);
 				}
 				
 				yield return new WaitForSecondsRealtime(this.upTime);
 
-				ai = (this.maxAlpha / this.lowerTime) * StepTime;
+				alphaStep = (this.maxAlpha / this.lowerTime) * StepTime;
 				while(_alpha > 0f) {
-					SetAlpha(_alpha - ai);
+					SetAlpha(_alpha - alphaStep);
 					yield return new WaitForSecondsRealtime(StepTime);
 				}
 			}

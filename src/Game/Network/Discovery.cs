@@ -138,12 +138,12 @@ namespace Game.Network {
 		}
 
 		/// <summary>Method called by an instance of inherited class</summary>
-		/// <param name="fromAdd">Sender address</param>
+		/// <param name="fromAddress">Sender address</param>
 		/// <param name="data">Broadcast message</param>
-		public override void OnReceivedBroadcast(string fromAdd, string data) {
+		public override void OnReceivedBroadcast(string fromAddress, string data) {
 			try {
 				RunningGame desc = new RunningGame(data);
-				_receivedBroadcasts[fromAdd] = desc;
+				_receivedBroadcasts[fromAddress] = desc;
 			} catch (System.Exception) {
 				Debug.LogError("Received invalid broadcast.");
 			}

@@ -72,9 +72,9 @@ namespace Game.Utils
 			DontDestroyOnLoad( _root );
 		}
 
-		void OnSceneLoad( Scene news, LoadSceneMode m )
+		void OnSceneLoad( Scene scene, LoadSceneMode mode )
 		{
-			if( news.name == Manager.singleton.offlineScene )
+			if( scene.name == Manager.singleton.offlineScene )
 				OnMenuEntered();
 			else if( gameObject.activeSelf )
 				StartCoroutine( DelayedOnSceneLoad() );

@@ -16,7 +16,7 @@ namespace Game.Logic.Entities
         protected Rigidbody _body;
         protected bool isInAttackDistance = false;
 
-        private float timeFromLastAttack;
+        private float nextAttackTime;
         
         private float initialYPosition;
         
@@ -99,9 +99,9 @@ namespace Game.Logic.Entities
                 OnPlayerFarToAttack();
             }
             
-            if (isInAttackDistance && Time.time > timeFromLastAttack)
+            if (isInAttackDistance && Time.time > nextAttackTime)
             {
-                timeFromLastAttack = Time.time + attackPeriod;
+                nextAttackTime = Time.time + attackPeriod;
                 AttackPlayer();
             }
         }
