@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.Logic.Entities;
 
-namespace Platfrom {
+namespace Platform {
 	public class PlayerHealthVisualizer : MonoBehaviour {
 
 	    [SerializeField] Slider _slider ;
