@@ -23,6 +23,9 @@ public class PlayJobTests : GameTest
         return ((GameObject[])Object.FindObjectsOfType(typeof(GameObject))).Where(g => g.name == name).ToArray();
     }
 
+    /// <summary>Takes the pickups of that name out of play, so that the one touched next fills the first slot.</summary>
+    static void Hide(string name) { foreach (GameObject g in All(name)) g.SetActive(false); }
+
     /// <summary>Runs the game until an object of that name exists, then moves the ship onto it.</summary>
     GameObject WaitAndTouch(string name)
     {
@@ -123,6 +126,7 @@ public class PlayJobTests : GameTest
     public void AHealthKitIsPickedUpAndHealsUpToTheMaximum()
     {
         Player.singleton.Damage(30);
+        Hide("Shield");
         WaitAndTouch("HealthKit");
         Assert.True(GameObject.Find("GadgetItem1").transform.Find("HealthKitIcon").gameObject.activeSelf);
         string heard = Run("tap Alpha1", "wait 0.1");
@@ -134,6 +138,7 @@ public class PlayJobTests : GameTest
     [Fact]
     public void AShieldKeepsEnemiesOffAndShrinksAwayAfterItsTime()
     {
+        Hide("HealthKit");
         WaitAndTouch("Shield");
         string heard = Run("tap Alpha1", "wait 1");
         var shield = Player.instance.GetComponentInChildren<ShieldPowerup>();
